@@ -1,0 +1,4 @@
+namespace Clap.Core.ObjectModel
+{
+    public delegate void ArgumentParser(ArgumentParserEventArgs args);
+}

@@ -1,0 +1,7 @@
+using Patterns.Core.Operations;
+
+namespace Clap.Core.ObjectModel {
+
+    public class ClapDescriptorParseOperationResult : OperationResult<ClapDescriptorParseResult, ClapParseMessage> {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Clap.Core.ObjectModel
+{
+    public enum ClapParseErrorType
+    {
+        InvalidSwitch,
+        InvalidSwitchValue,
+        InvalidArgumentValue,
+        RequiredSwitch,
+        RequiredArgument,
+        CustomValidationError,
+        ImpossibleMatch,
+        InvalidArgument
+    }
+}

@@ -1,0 +1,11 @@
+using LanlaTec.Common.Tests.Collections;
+using LanlaTec.Common.Validation;
+using NUnit.Framework;
+
+namespace LanlaTec.Common.Tests.Tests
+{
+  [TestFixture]
+  public class AreNotEqualsAssertTests
+  {
+  }
+}

@@ -1,0 +1,10 @@
+using LanlaTec.Common.Tests.Collections;
+using NUnit.Framework;
+
+namespace LanlaTec.Common.Tests.Tests
+{
+  [TestFixture]
+  public class AssertManagerTests
+  {
+  }
+}

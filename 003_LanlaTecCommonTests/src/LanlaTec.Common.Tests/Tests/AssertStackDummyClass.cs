@@ -1,0 +1,12 @@
+namespace LanlaTec.Common.Tests.Tests
+{
+  public abstract class AssertStackDummyClass
+  {
+    public abstract bool BooleanProperty
+    {
+      get;
+    }
+
+    public abstract bool BooleanMethod();
+  }
+}

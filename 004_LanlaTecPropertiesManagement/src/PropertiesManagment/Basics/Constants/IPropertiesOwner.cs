@@ -1,0 +1,8 @@
+namespace LanlaTec.PropertiesManagement
+{
+    public interface IPropertiesOwner
+    {
+        string Name { get;}
+        IPropertiesOwner Owner { get; }
+    }
+}

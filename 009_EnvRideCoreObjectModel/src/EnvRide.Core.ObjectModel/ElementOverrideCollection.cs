@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace EnvRide.Core.ObjectModel
+{
+    public class ElementOverrideCollection : List<ElementOverride>
+    {
+        
+    }
+}
