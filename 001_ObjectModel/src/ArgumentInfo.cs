@@ -55,6 +55,20 @@ namespace Clap.Core.ObjectModel
             string name,
             bool isRequired,
             string description,
+            bool supportsListOfValues)
+            : this(
+                name,
+                isRequired,
+                description,
+                null,
+                supportsListOfValues)
+        {
+        }
+
+        public ArgumentInfo(
+            string name,
+            bool isRequired,
+            string description,
             string regex)
             : this(
                 name,

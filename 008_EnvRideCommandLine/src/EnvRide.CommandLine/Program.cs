@@ -103,11 +103,11 @@ namespace EnvRide.CommandLine
             {
                 if (DoMain(args))
                 {
-                    Environment.Exit(0);
+                    System.Environment.Exit(0);
                 }
                 else
                 {
-                    Environment.Exit(1);
+                    System.Environment.Exit(1);
                 }
             }
             catch (Exception ex)
@@ -116,7 +116,7 @@ namespace EnvRide.CommandLine
                 Console.Error.WriteLine(ex.Message);
                 Console.Error.WriteLine(ex.StackTrace);
 
-                Environment.Exit(1);
+                System.Environment.Exit(1);
             }
         }
 

@@ -293,7 +293,7 @@ namespace Clap.Core.ObjectModel {
                     if (args != null) {
                         Assert.IsNotNull(swt.Arguments);
                         for (int i = 0; i < args.Length; i++) {
-                            Assert.AreEqual(swt.Arguments[i].Value, args[i]);
+                            Assert.AreEqual(swt.Arguments[i].Value, args[i].Replace("\\" + info.ArgumentsSeparator, info.ArgumentsSeparator.ToString()).Replace("\\" + info.ArgumentsIdentifier, info.ArgumentsIdentifier.ToString()));
                         }
                     }
                 }
