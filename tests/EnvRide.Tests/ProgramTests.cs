@@ -164,6 +164,19 @@ namespace EnvRide.Tests
         }
 
         [Test]
+        public void EncodingSwitchWritesTheOutputInThatEncoding()
+        {
+            foreach (var name in new[] { "utf-16", "iso-8859-1" })
+            {
+                Run("Project.xml", "/enc=" + name, "/p:Owner=Zo\u00eb", "/env=Dev");
+
+                var text = System.Text.Encoding.GetEncoding(name).GetString(File.ReadAllBytes("Dev.config")).TrimStart('\uFEFF');
+                StringAssert.StartsWith(string.Format(@"<?xml version=""1.0"" encoding=""{0}""?>", name), text);
+                StringAssert.Contains("<add key=\"Owner\" value=\"Zo\u00eb\" />", text);
+            }
+        }
+
+        [Test]
         public void HelpPrintsTheUsage()
         {
             StringAssert.Contains("[/OutputPathMask or /mask] => Specifies the output path mask.", Run("/help"));

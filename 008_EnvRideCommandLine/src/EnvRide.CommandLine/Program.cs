@@ -70,7 +70,7 @@ namespace EnvRide.CommandLine
             {
                 if (!pr.HasErrors)
                 {
-                    Process(envRideProjArg, envSwt, configFileSwt, outputPathMaskSwt, defaultEnvSwt, placeholderSwt, pr);
+                    Process(envRideProjArg, envSwt, configFileSwt, outputPathMaskSwt, defaultEnvSwt, placeholderSwt, encSwt, pr);
                     result = true;
                 }
                 else
@@ -120,7 +120,7 @@ namespace EnvRide.CommandLine
             }
         }
 
-        private static void Process(ArgumentInfo envRideProjArg, SwitchInfo envSwt, SwitchInfo configFileSwt, SwitchInfo outputPathMaskSwt, SwitchInfo defaultEnvSwt, SwitchInfo placeHoldersSwt, ClapDescriptorParseOperationResult result)
+        private static void Process(ArgumentInfo envRideProjArg, SwitchInfo envSwt, SwitchInfo configFileSwt, SwitchInfo outputPathMaskSwt, SwitchInfo defaultEnvSwt, SwitchInfo placeHoldersSwt, SwitchInfo encSwt, ClapDescriptorParseOperationResult result)
         {
             var envRideProjArgs = result.Result.Arguments.GetSuppliedArguments(envRideProjArg);
 
@@ -154,6 +154,13 @@ namespace EnvRide.CommandLine
                     // Override the default environment name present in the project if its supplied in the command line.
                     Switch swt = result.Result.Switches.GetSuppliedSwitches(defaultEnvSwt).SingleOrDefault();
                     proj.DefaultEnvironmentName = swt.Arguments[0].Value;
+                }
+
+                if (result.Result.Switches.WasSwitchSupplied(encSwt))
+                {
+                    // Override the encoding of the output files if its supplied in the command line.
+                    Switch swt = result.Result.Switches.GetSuppliedSwitches(encSwt).SingleOrDefault();
+                    proj.Encoding = System.Text.Encoding.GetEncoding(swt.Arguments[0].Value);
                 }
 
                 if (result.Result.Switches.WasSwitchSupplied(placeHoldersSwt))

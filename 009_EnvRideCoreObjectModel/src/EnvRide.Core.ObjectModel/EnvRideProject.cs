@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.XPath;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace EnvRide.Core.ObjectModel
@@ -49,6 +50,9 @@ namespace EnvRide.Core.ObjectModel
                 _projectFileDirectory = value;
             }
         }
+
+        [XmlIgnore]
+        public Encoding Encoding { get; set; }
 
         [XmlAttribute("configFileName")]
         public string ConfigFilePath { get; set; } 
@@ -111,7 +115,8 @@ namespace EnvRide.Core.ObjectModel
             if (Placeholders != null && Placeholders.Count > 0)
             {
                 string result = null;
-                using (StreamReader sr = new StreamReader(environment.OutputFilePath))
+                Encoding encoding = this.Encoding ?? new UTF8Encoding(false);
+                using (StreamReader sr = new StreamReader(environment.OutputFilePath, encoding))
                 {
                     result = sr.ReadToEnd();
                 }
@@ -124,7 +129,7 @@ namespace EnvRide.Core.ObjectModel
                     string regex = @"\$\{" + pair.Key + @"\}";
                     result = Regex.Replace(result, regex, pair.Value);
 
-                    using (StreamWriter sw = new StreamWriter(environment.OutputFilePath))
+                    using (StreamWriter sw = new StreamWriter(environment.OutputFilePath, false, encoding))
                     {
                         sw.Write(result);
                     }

@@ -107,7 +107,22 @@ namespace EnvRide.Core.ObjectModel
                     }
                 }
 
+                Save(configFile, filePath);
+            }
+        }
+
+        private void Save(XmlDocument configFile, string filePath)
+        {
+            if (this.Project == null || this.Project.Encoding == null)
+            {
                 configFile.Save(filePath);
+                return;
+            }
+
+            // The writer's encoding replaces the one of the XML declaration.
+            using (var writer = new StreamWriter(filePath, false, this.Project.Encoding))
+            {
+                configFile.Save(writer);
             }
         }
 
@@ -117,7 +132,7 @@ namespace EnvRide.Core.ObjectModel
                 throw new ArgumentNullException("baseConfigFile");
 
             this.OutputFilePath = Path.GetFullPath(this.OutputFilePath);
-            baseConfigFile.Save(OutputFilePath);
+            Save(baseConfigFile, OutputFilePath);
             ApplyOverrides(OutputFilePath);
         }
     }
