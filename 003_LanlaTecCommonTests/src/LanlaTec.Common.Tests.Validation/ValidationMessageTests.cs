@@ -10,10 +10,10 @@ namespace LanlaTec.Common.Tests.Validation
     [Test]
     public void Constructors()
     {
-      ExceptionAssert.AssertNullArgumentException("text", () => new ValidationMessage(null, ValidationMessageType.Information));
-      ExceptionAssert.AssertEmptyStringArgumentException("text", () => new ValidationMessage(string.Empty, ValidationMessageType.Information));
+      ExceptionAssert.AssertNullArgumentException("text", () => new ValidationMessage(null, ValidationMessageType.Info));
+      ExceptionAssert.AssertEmptyStringArgumentException("text", () => new ValidationMessage(string.Empty, ValidationMessageType.Info));
 
-      AssertContent("This is an information", ValidationMessageType.Information);
+      AssertContent("This is an information", ValidationMessageType.Info);
       AssertContent("This is an error", ValidationMessageType.Error);
       AssertContent("This is a warning", ValidationMessageType.Warning);
     }

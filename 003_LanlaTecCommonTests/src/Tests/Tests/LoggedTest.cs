@@ -1,7 +1,5 @@
 namespace LanlaTec.Common.Tests.Tests
 {
-    using Logging;
-
     using NUnit.Framework;
 
     [TestFixture]

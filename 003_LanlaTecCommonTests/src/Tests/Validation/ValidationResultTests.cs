@@ -89,13 +89,13 @@ namespace LanlaTec.Common.Tests.Validation
             ExceptionAssert.AssertNullArgumentException("msg", () => result.AddMessage(null));
 
             // Adding first valid message
-            var msg1 = new ValidationMessage("Text", ValidationMessageType.ERROR);
+            var msg1 = new ValidationMessage("Text", ValidationMessageType.Error);
             result.AddMessage(msg1);
 
             AssertContainSameMessages(result, new IValidationMessage[] { msg1 });
 
             // Adding second valid message
-            var msg2 = new ValidationMessage("Text", ValidationMessageType.ERROR);
+            var msg2 = new ValidationMessage("Text", ValidationMessageType.Error);
             result.AddMessage(msg2);
 
             // Should contain in the same order it was added

@@ -8,7 +8,6 @@ using log4net.Appender;
 using log4net.Repository.Hierarchy;
 using System.Text.RegularExpressions;
 using LanlaTec.Common.Collections;
-using LanlaTec.Common.Logging;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
