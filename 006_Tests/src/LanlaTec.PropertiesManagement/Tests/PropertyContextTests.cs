@@ -14,10 +14,10 @@ namespace LanlaTec.PropertiesManagement.Tests
 	[TestFixture]
 	public class PropertyContextTests : LoggedBaseTest
 	{
-		private const string SAMPLE_FILE_PATH = @".\TestFiles\RootCtx.xml";
-		private const string OVERRIDE_FILE_PATH = @".\TestFiles\Override.xml";
-		private const string OVERRIDE_ORIGINAL_OVER_FILE_PATH = @".\TestFiles\_Override.xml.over";
-		private const string OVERRIDE_OVER_FILE_PATH = @".\TestFiles\Override.xml.over";
+		private const string SAMPLE_FILE_PATH = @"./TestFiles/RootCtx.xml";
+		private const string OVERRIDE_FILE_PATH = @"./TestFiles/Override.xml";
+		private const string OVERRIDE_ORIGINAL_OVER_FILE_PATH = @"./TestFiles/_Override.xml.over";
+		private const string OVERRIDE_OVER_FILE_PATH = @"./TestFiles/Override.xml.over";
 				
 		private const string _valueFromProp1AtRoot = "ValueFromProp1AtRoot";
 		private const string _valueFromGroup1Prop1AtRoot = "ValueFromProp1AtGroup1AtRoot";
@@ -852,7 +852,7 @@ namespace LanlaTec.PropertiesManagement.Tests
             foreach (string invalidName in invalidNames)
             {
                 prop1.Name = invalidName;
-                ExceptionAssert.AssertInvalidStringException("property name", invalidName, PropertyContext.NAME_FULL_REGEX, delegate
+                ExceptionAssert.AssertInvalidStringException("property name", invalidName, PropertiesHolder.NAME_FULL_REGEX, delegate
                 {
                     ctx.AddProperty(prop1);
                 });
@@ -918,7 +918,7 @@ namespace LanlaTec.PropertiesManagement.Tests
 
             foreach (string invalidName in invalidNames)
             {                
-                ExceptionAssert.AssertInvalidStringArgumentException("propName", invalidName, PropertyContext.NAME_FULL_REGEX, delegate
+                ExceptionAssert.AssertInvalidStringArgumentException("propName", invalidName, PropertiesHolder.NAME_FULL_REGEX, delegate
                 {
                     ctx.RemoveProperty(invalidName);
                 });
@@ -971,7 +971,7 @@ namespace LanlaTec.PropertiesManagement.Tests
                 dummyCtx.GetValue(string.Empty);
             });
 
-            // Testing the {PropertyNotFoundAction.ThrowException} action            
+            // Testing the {PropertyNotFoundAction.ThrowError} action            
             base.Appender.Clear();
             Assert.Throws<ArgumentException>(delegate { dummyCtx.GetValue("Prop1"); }, GetCouldNotFindPropertyMsg("Prop1"));
             AssertContainsLoggedMessages(Level.Error, GetCouldNotFindPropertyMsg("Prop1"));
@@ -984,33 +984,33 @@ namespace LanlaTec.PropertiesManagement.Tests
 			Assert.Throws<ArgumentException>(delegate { dummyCtx.GetValue(@"^:Prop1"); }, GetCouldNotFindPropertyMsg("^:Prop1"));
             AssertContainsLoggedMessages(Level.Error, GetCouldNotFindPropertyMsg("^:Prop1"));
             
-            // Testing the {PropertyNotFoundAction.LogErrorAndReturnNull} action            
+            // Testing the {PropertyNotFoundAction.Log} action            
             base.Appender.Clear();
-            Assert.IsNull(dummyCtx.GetValue("Prop1", PropertyNotFoundAction.LogErrorAndReturnNull));
+            Assert.IsNull(dummyCtx.GetValue("Prop1", PropertyNotFoundAction.Log));
             AssertContainsLoggedMessages(Level.Error, GetCouldNotFindPropertyMsg("Prop1"));
 
             base.Appender.Clear();
-            Assert.IsNull(dummyCtx.GetValue("Group1.InvalidProp", PropertyNotFoundAction.LogErrorAndReturnNull));
+            Assert.IsNull(dummyCtx.GetValue("Group1.InvalidProp", PropertyNotFoundAction.Log));
             AssertContainsLoggedMessages(Level.Error, GetCouldNotFindPropertyMsg("Group1.InvalidProp"));
             
             base.Appender.Clear();
-            Assert.IsNull(dummyCtx.GetValue(@"^:Prop1", PropertyNotFoundAction.LogErrorAndReturnNull));
+            Assert.IsNull(dummyCtx.GetValue(@"^:Prop1", PropertyNotFoundAction.Log));
             AssertContainsLoggedMessages(Level.Error, GetCouldNotFindPropertyMsg(@"^:Prop1"));
 
             base.Appender.Clear();
-            Assert.IsNull(dummyCtx.GetValue(@"\Child:Prop1", PropertyNotFoundAction.LogErrorAndReturnNull));
+            Assert.IsNull(dummyCtx.GetValue(@"\Child:Prop1", PropertyNotFoundAction.Log));
             AssertContainsLoggedMessages(Level.Error, GetCouldNotFindPropertyMsg(@"\Child:Prop1"));
 
             base.Appender.Clear();
-            Assert.IsNull(dummyCtx.GetValue(@">Related:Prop1", PropertyNotFoundAction.LogErrorAndReturnNull));
+            Assert.IsNull(dummyCtx.GetValue(@">Related:Prop1", PropertyNotFoundAction.Log));
             AssertContainsLoggedMessages(Level.Error, GetCouldNotFindPropertyMsg(@">Related:Prop1"));
 
-            // Testing the {PropertyNotFoundAction.ReturnNull} action            
+            // Testing the {PropertyNotFoundAction.DoNothing} action            
             base.Appender.Clear();
-            Assert.IsNull(dummyCtx.GetValue("Prop1", PropertyNotFoundAction.ReturnNull));
-            Assert.IsNull(dummyCtx.GetValue("Group1.InvalidProp", PropertyNotFoundAction.ReturnNull));
-            Assert.IsNull(dummyCtx.GetValue(@"\Child:Prop1", PropertyNotFoundAction.ReturnNull));
-            Assert.IsNull(dummyCtx.GetValue(@">Related:Prop1", PropertyNotFoundAction.ReturnNull));
+            Assert.IsNull(dummyCtx.GetValue("Prop1", PropertyNotFoundAction.DoNothing));
+            Assert.IsNull(dummyCtx.GetValue("Group1.InvalidProp", PropertyNotFoundAction.DoNothing));
+            Assert.IsNull(dummyCtx.GetValue(@"\Child:Prop1", PropertyNotFoundAction.DoNothing));
+            Assert.IsNull(dummyCtx.GetValue(@">Related:Prop1", PropertyNotFoundAction.DoNothing));
 
             AssertDoesNotContainsLoggedMessages(Level.Error);
 
@@ -1184,28 +1184,28 @@ namespace LanlaTec.PropertiesManagement.Tests
             string errorTestMessage = "Should return null if any of the locator segments is invalid.";
             PropertyContext child1 = new PropertyContext("Child1");
             rootCtx.AddChildContext(child1);
-            Assert.IsNull(rootCtx.GetContext(@"\InvalidChild", PropertyNotFoundAction.LogErrorAndReturnNull), errorTestMessage);
-            Assert.IsNull(rootCtx.GetContext(@"\Child\InvalidGrandChild", PropertyNotFoundAction.LogErrorAndReturnNull), errorTestMessage);
-            Assert.IsNull(rootCtx.GetContext(@"\Child>InvalidRelated", PropertyNotFoundAction.LogErrorAndReturnNull), errorTestMessage);
-            Assert.IsNull(rootCtx.GetContext(@"\Child^^", PropertyNotFoundAction.LogErrorAndReturnNull), errorTestMessage);
+            Assert.IsNull(rootCtx.GetContext(@"\InvalidChild", PropertyNotFoundAction.Log), errorTestMessage);
+            Assert.IsNull(rootCtx.GetContext(@"\Child\InvalidGrandChild", PropertyNotFoundAction.Log), errorTestMessage);
+            Assert.IsNull(rootCtx.GetContext(@"\Child>InvalidRelated", PropertyNotFoundAction.Log), errorTestMessage);
+            Assert.IsNull(rootCtx.GetContext(@"\Child^^", PropertyNotFoundAction.Log), errorTestMessage);
             
             Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext(@"\InvalidChild"); }, GetCouldNotFindContextMsg(@"\InvalidChild"));
             Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext(@"\Child\InvalidGrandChild"); }, GetCouldNotFindContextMsg(@"\Child\InvalidGrandChild"));
-            Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext(@"\InvalidChild", PropertyNotFoundAction.ThrowException); }, GetCouldNotFindContextMsg(@"\InvalidChild"));
-            Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext(@"\Child\InvalidGrandChild", PropertyNotFoundAction.ThrowException); }, GetCouldNotFindContextMsg(@"\Child\InvalidGrandChild"));
-            Assert.AreSame(rootCtx, rootCtx.GetContext(rootCtx.Name, PropertyNotFoundAction.ThrowException));
-            Assert.AreSame(child1, rootCtx.GetContext(@"\Child1", PropertyNotFoundAction.ThrowException));
-            Assert.AreSame(child1, rootCtx.GetContext(string.Format(@"{0}\Child1", rootCtx.Name), PropertyNotFoundAction.ThrowException));
+            Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext(@"\InvalidChild", PropertyNotFoundAction.ThrowError); }, GetCouldNotFindContextMsg(@"\InvalidChild"));
+            Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext(@"\Child\InvalidGrandChild", PropertyNotFoundAction.ThrowError); }, GetCouldNotFindContextMsg(@"\Child\InvalidGrandChild"));
+            Assert.AreSame(rootCtx, rootCtx.GetContext(rootCtx.Name, PropertyNotFoundAction.ThrowError));
+            Assert.AreSame(child1, rootCtx.GetContext(@"\Child1", PropertyNotFoundAction.ThrowError));
+            Assert.AreSame(child1, rootCtx.GetContext(string.Format(@"{0}\Child1", rootCtx.Name), PropertyNotFoundAction.ThrowError));
             
             string dummyAlias = "!CtxAlias1";
-            Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext(dummyAlias, PropertyNotFoundAction.ThrowException); }, GetCouldNotFindContextMsg(dummyAlias));
+            Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext(dummyAlias, PropertyNotFoundAction.ThrowError); }, GetCouldNotFindContextMsg(dummyAlias));
             rootCtx.Alias = "CtxAlias1";
-            Assert.AreSame(rootCtx, rootCtx.GetContext(dummyAlias, PropertyNotFoundAction.ThrowException));
+            Assert.AreSame(rootCtx, rootCtx.GetContext(dummyAlias, PropertyNotFoundAction.ThrowError));
 
             dummyAlias = "!CtxAlias2";
             rootCtx.Alias = dummyAlias.Substring(1);
-            Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext("!CtxAlias1", PropertyNotFoundAction.ThrowException); }, GetCouldNotFindContextMsg("!CtxAlias1"));
-            Assert.AreSame(rootCtx, rootCtx.GetContext(dummyAlias, PropertyNotFoundAction.ThrowException));
+            Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext("!CtxAlias1", PropertyNotFoundAction.ThrowError); }, GetCouldNotFindContextMsg("!CtxAlias1"));
+            Assert.AreSame(rootCtx, rootCtx.GetContext(dummyAlias, PropertyNotFoundAction.ThrowError));
         }
         
         public static string GetPropertyOverrideAlreadyAddedMsg(string overFullName)
@@ -1373,7 +1373,7 @@ namespace LanlaTec.PropertiesManagement.Tests
         [Test]
         public void ParseValue()
         {
-            PropertyContext ctx = PropertyContext.Deserialize(@".\TestFiles\ParsePropertyValue.xml");
+            PropertyContext ctx = PropertyContext.Deserialize(@"./TestFiles/ParsePropertyValue.xml");
             Assert.AreEqual("Value1AtRoot", ctx.GetValue("ReferenceToHardCodedValue").ParsedValue);
             Assert.AreEqual(string.Format("{0},{1},{2},{3}", "Value1AtRoot", "Value1AtRootGroup1", "Value2AtRootGroup1", "Value2AtRoot"), ctx.GetValue("ModeThanOneReferenceToHardCodedValue").ParsedValue);
             Assert.AreEqual("Value1AtChild2GrandChild", ctx.GetValue(@"\Child1:ReferenceToHardCodedValue").ParsedValue);

@@ -8,13 +8,13 @@ namespace LanlaTec.PropertiesManagement.Tests
     [TestFixture]
     public class PropertyContextStackTests : LoggedBaseTest
     {
-        public const string FIRST_FILE_PATH = @".\TestFiles\Stack\01.xml";
+        public const string FIRST_FILE_PATH = @"./TestFiles/Stack/01.xml";
         public const string FIRST_VALUE = "ValueAtFirst";
-        public const string SECOND_FILE_PATH = @".\TestFiles\Stack\02.xml";
+        public const string SECOND_FILE_PATH = @"./TestFiles/Stack/02.xml";
         public const string SECOND_VALUE = "ValueAtSecond";
-        public const string THIRD_FILE_PATH = @".\TestFiles\Stack\03.xml";
+        public const string THIRD_FILE_PATH = @"./TestFiles/Stack/03.xml";
         public const string THIRD_VALUE = "ValueAtThird";
-        public const string FOURTH_FILE_PATH = @".\TestFiles\Stack\04.xml";
+        public const string FOURTH_FILE_PATH = @"./TestFiles/Stack/04.xml";
         public const string FOURTH_VALUE = "ValueAtFourth";
         public const string PROPERTY_NAME = "Prop";
         public const string RELATIONSHIP_1 = "RelationShip1";
@@ -331,29 +331,29 @@ namespace LanlaTec.PropertiesManagement.Tests
             var stack = new PropertyContextStack("Stack");
             string valueToParse = "Value: ${Prop}";
             stack.AddContext(ctx);
-            Assert.AreEqual("Value: First", stack.ParseValue(valueToParse, PropertyNotFoundAction.Ignore));
+            Assert.AreEqual("Value: First", stack.ParseValue(valueToParse, PropertyNotFoundAction.Log));
             var ctx2 = new PropertyContext("Ctx2");
             stack.AddContext(ctx2);
             Property prop2 = new Property();
             prop2.Name = PROPERTY_NAME;
             prop2.Value = "Second";
             ctx2.AddProperty(prop2);
-            Assert.AreEqual("Value: Second", stack.ParseValue(valueToParse, PropertyNotFoundAction.Ignore));
+            Assert.AreEqual("Value: Second", stack.ParseValue(valueToParse, PropertyNotFoundAction.Log));
 
             var relatedStack = new PropertyContextStack("Related");
             relatedStack.AddContext(ctx);
 
             valueToParse = "Value: ${Related|Prop}";
-            Assert.Throws<ArgumentException>(() => stack.ParseValue(valueToParse, PropertyNotFoundAction.ThrowException), 
+            Assert.Throws<ArgumentException>(() => stack.ParseValue(valueToParse, PropertyNotFoundAction.ThrowError), 
                                              GetRelatedStackNotFoundMessage("Related"));
 
             Appender.Clear();
-            stack.ParseValue(valueToParse, PropertyNotFoundAction.Ignore);
+            stack.ParseValue(valueToParse, PropertyNotFoundAction.Log);
             AssertContainsLoggedMessages(log4net.Core.Level.Error, GetRelatedStackNotFoundMessage("Related"));
 
             stack.AddRelatedStack("Related", relatedStack);
             Assert.AreEqual("Value: First",
-                            stack.ParseValue(valueToParse, PropertyNotFoundAction.Ignore));
+                            stack.ParseValue(valueToParse, PropertyNotFoundAction.Log));
 
             Property propAtRoot = new Property();
             propAtRoot.Name = "PropAtRoot";
@@ -413,34 +413,34 @@ namespace LanlaTec.PropertiesManagement.Tests
             var stack = new PropertyContextStack("Stack");
             
             ExceptionAssert.AssertNullArgumentException("containerLocator",
-                   () => stack.Switch(null, PropertyNotFoundAction.Ignore));
+                   () => stack.Switch(null, PropertyNotFoundAction.Log));
             ExceptionAssert.AssertEmptyStringArgumentException("containerLocator",
-                  () => stack.Switch(String.Empty, PropertyNotFoundAction.Ignore));
+                  () => stack.Switch(String.Empty, PropertyNotFoundAction.Log));
             ExceptionAssert.AssertInvalidStringArgumentException(
                 "containerLocator", "RelatedStack", 
                 PropertyContextStack.CONTAINER_LOCATOR_REGEX,
-                () => stack.Switch("RelatedStack", PropertyNotFoundAction.Ignore));
+                () => stack.Switch("RelatedStack", PropertyNotFoundAction.Log));
 
             ExceptionAssert.AssertInvalidStringArgumentException(
                 "containerLocator", ">", 
                 PropertyContextStack.CONTAINER_LOCATOR_REGEX,
-                () => stack.Switch(">", PropertyNotFoundAction.Ignore));
+                () => stack.Switch(">", PropertyNotFoundAction.Log));
 
             ExceptionAssert.AssertInvalidStringArgumentException(
                 "containerLocator", ">Stack.", 
                 PropertyContextStack.CONTAINER_LOCATOR_REGEX,
-                () => stack.Switch(">Stack.", PropertyNotFoundAction.Ignore));
+                () => stack.Switch(">Stack.", PropertyNotFoundAction.Log));
 
             Appender.Clear();
-            stack.Switch(">Stack", PropertyNotFoundAction.Ignore);
+            stack.Switch(">Stack", PropertyNotFoundAction.Log);
             AssertContainsLoggedMessages(log4net.Core.Level.Error,
                                          GetRelatedStackNotFoundMessage("Stack"));
 
-            Assert.Throws<ArgumentException>(() => stack.Switch(">Stack", PropertyNotFoundAction.ThrowException),
+            Assert.Throws<ArgumentException>(() => stack.Switch(">Stack", PropertyNotFoundAction.ThrowError),
                                              GetRelatedStackNotFoundMessage("Stack"));
             var anotherStack = new PropertyContextStack("Another");
             stack.AddRelatedStack("Stack", anotherStack);
-            Assert.AreSame(anotherStack, stack.Switch(">Stack", PropertyNotFoundAction.ThrowException));
+            Assert.AreSame(anotherStack, stack.Switch(">Stack", PropertyNotFoundAction.ThrowError));
         }
 
         public static IPropertyContext AssertContainsContext(PropertyContextStack stack, string ctxName, 

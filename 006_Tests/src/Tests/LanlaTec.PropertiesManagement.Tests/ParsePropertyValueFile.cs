@@ -1,13 +1,12 @@
 using System.Xml.Serialization;
 using NUnit.Framework;
 using LanlaTec.PropertiesManagement;
-using LanlaTec.PropertiesManagement.Context;
 
 namespace LanlaTec.PropertiesManagement.Tests
 {
     public class ParsePropertyValueFile
     {
-        public const string FILE_PATH = ".\\TestFiles\\ParsePropertyValue.xml";
+        public const string FILE_PATH = "./TestFiles/ParsePropertyValue.xml";
 
         public const string ROOT_CTX_NAME = "Root";
         public const string CHILD1_CTX_NAME = "Child1";

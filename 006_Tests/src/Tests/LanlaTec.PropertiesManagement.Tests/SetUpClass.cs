@@ -8,7 +8,7 @@ namespace LanlaTec.PropertiesManagement.Tests
     [global::NUnit.Framework.SetUpFixture]
     public class SetUpClass
     {
-        [global::NUnit.Framework.SetUp]
+        [global::NUnit.Framework.OneTimeSetUp]
         public void SetUp()
         {
             XmlConfigurator.Configure(new System.IO.FileInfo("log4net.config"));

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using NUnit.Framework;
 using LanlaTec.PropertiesManagement;
-using LanlaTec.PropertiesManagement.Context;
 using LanlaTec.PropertiesManagement.MetaModel;
 using LanlaTec.Common.Tests.Validation;
 using LanlaTec.Common.Validation;
-using LanlaTec.Common.Versioning;
 
 namespace LanlaTec.PropertiesManagement.Tests.MetaModel
 {
