@@ -4,16 +4,22 @@ using NAnt.Core.Attributes;
 namespace LanlaTec.PropertiesManagement.NAnt.Tasks {
     [TaskName("addrelctx")]
     public class AddRelatedPropertyContextTask : Task {
-        [TaskAttribute("filepath", Required = true)]
+        [TaskAttribute("ctxname", Required = true)]
         [StringValidator(AllowEmpty = false)]
         public string ContextName { get; set; }
 
-        [TaskAttribute("filepath", Required = true)]
+        [TaskAttribute("relatedctxname", Required = true)]
         [StringValidator(AllowEmpty = false)]
         public string RelatedContextName { get; set; }
 
         protected override void ExecuteTask() {
-            
+            if(NAntPropertyContextManager.Logger.IsDebugEnabled)
+                NAntPropertyContextManager.Logger.DebugFormat("Relating the \"{0}\" context to the \"{1}\" context...",
+                                            RelatedContextName, ContextName);
+
+            var ctx = NAntPropertyContextManager.Instance.GetContext(ContextName);
+            var relatedCtx = NAntPropertyContextManager.Instance.GetContext(RelatedContextName);
+            ctx.AddRelationship(relatedCtx.Name, relatedCtx);
         }
     }
 }

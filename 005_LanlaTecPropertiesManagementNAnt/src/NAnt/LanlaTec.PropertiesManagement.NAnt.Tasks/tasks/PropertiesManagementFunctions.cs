@@ -21,7 +21,7 @@ namespace LanlaTec.PropertiesManagement.NAnt.Tasks {
             var stack = NAntPropertyContextManager.Instance.GetStack(stackName);
             var prop = stack.GetValue(propLocator);
 
-            return prop.Value;
+            return prop.ParsedValue;
         }
         #endregion
 
@@ -36,7 +36,7 @@ namespace LanlaTec.PropertiesManagement.NAnt.Tasks {
             var ctx = NAntPropertyContextManager.Instance.GetContext(contextName);
             var prop = ctx.GetValue(propLocator);
 
-            return prop.Value;
+            return prop.ParsedValue;
         }
 
         [Function("get-child-ctxs-names")]
