@@ -13,10 +13,6 @@ namespace LanlaTec.PropertiesManagement.NAnt.Tasks {
         public string RelatedContextName { get; set; }
 
         protected override void ExecuteTask() {
-            if(NAntPropertyContextManager.Logger.IsDebugEnabled)
-                NAntPropertyContextManager.Logger.DebugFormat("Relating the \"{0}\" context to the \"{1}\" context...",
-                                            RelatedContextName, ContextName);
-
             var ctx = NAntPropertyContextManager.Instance.GetContext(ContextName);
             var relatedCtx = NAntPropertyContextManager.Instance.GetContext(RelatedContextName);
             ctx.AddRelationship(relatedCtx.Name, relatedCtx);
