@@ -73,12 +73,17 @@ namespace EnvRide.Tests
 
         private string Run(params string[] args)
         {
+            return Run(true, args);
+        }
+
+        private string Run(bool expectedResult, params string[] args)
+        {
             var output = new StringWriter();
             var stdout = Console.Out;
             Console.SetOut(output);
             try
             {
-                Assert.IsTrue(Program.DoMain(args), output.ToString());
+                Assert.AreEqual(expectedResult, Program.DoMain(args), output.ToString());
             }
             finally
             {
@@ -186,20 +191,10 @@ namespace EnvRide.Tests
         [Test]
         public void BadCommandLineListsItsErrors()
         {
-            var output = new StringWriter();
-            var stdout = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Assert.IsFalse(Program.DoMain(new[] { "/bogus", "/env" }));
-            }
-            finally
-            {
-                Console.SetOut(stdout);
-            }
+            var output = Run(false, "/bogus", "/env");
 
-            StringAssert.Contains("- InvalidSwitch: Invalid switch: /bogus", output.ToString());
-            StringAssert.Contains("- RequiredArgument: Argument \"ProjectFile\" its required!", output.ToString());
+            StringAssert.Contains("- InvalidSwitch: Invalid switch: /bogus", output);
+            StringAssert.Contains("- RequiredArgument: Argument \"ProjectFile\" its required!", output);
         }
     }
 }
