@@ -168,7 +168,7 @@ namespace Clap.Core.ObjectModel
             result.Messages = 
                 new Patterns.Core.Operations.OperationMessageCollection<ClapParseMessage>();
 
-            var values = value != null && value.IndexOf(this.ListOfValuesSeparator) > -1
+            var values = value != null && this.SupportsListOfValues && value.IndexOf(this.ListOfValuesSeparator) > -1
                              ? value.Split(this.ListOfValuesSeparator)
                              : new string[]
                                    {
@@ -376,6 +376,20 @@ namespace Clap.Core.ObjectModel
                     new ClapParseErrorType[] 
                     {
                     });
+
+                argInfo.SupportsListOfValues = false;
+
+                argParseResult = argInfo.Parse(
+                    @"1,2");
+
+                AssertArgumentParseResult(
+                    argParseResult,
+                    new[] 
+                    {
+                        ClapParseErrorType.InvalidArgumentValue
+                    });
+
+                Assert.AreEqual(1, argParseResult.Result.Count);
             }
 
             [Test]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
+using NUnit.Framework;
 
 namespace Clap.Core.ObjectModel
 {
@@ -341,7 +342,7 @@ namespace Clap.Core.ObjectModel
             {
                 foreach (var argument in args)
                 {
-                    if (!string.IsNullOrEmpty(argument))
+                    if (argument != null)
                     {
                         var isSwitch = false;
 
@@ -463,7 +464,7 @@ namespace Clap.Core.ObjectModel
                     if (switchInfo.IsPossibleMatch(strSwitch))
                     {
                         if (matchedSwitches.ContainsKey(strSwitch) && 
-                            switchInfo == matchedSwitches[strSwitch])
+                            switchInfo != matchedSwitches[strSwitch])
                         {
                             parseResult.Messages.Add(
                                 new ClapParseMessage(
@@ -482,7 +483,7 @@ namespace Clap.Core.ObjectModel
                                 matchedSwitch = strSwitch;
                                 alreadyMatchedSwitchInfos.Add(switchInfo);
 
-                                matchedSwitches.Add(strSwitch, switchInfo);
+                                matchedSwitches[strSwitch] = switchInfo;
 
                                 var switchParseResult = switchInfo.Parse(strSwitch);
 
@@ -541,6 +542,42 @@ namespace Clap.Core.ObjectModel
                                 strSwitch),
                             ClapParseErrorType.InvalidSwitch));
                 }
+            }
+        }
+
+        #endregion
+
+        #region Unit Test
+
+        [TestFixture]
+        public class UnitTest
+        {
+            [Test]
+            public void ConflictingSwitchesAreReported()
+            {
+                var desc = new ClapDescriptor();
+                desc.Switches.Add(new SwitchInfo("all", "a"));
+                desc.Switches.Add(new SwitchInfo("append", "a"));
+
+                var parseResult = desc.Parse(new[] { "/a" });
+
+                Assert.IsTrue(parseResult.HasErrors);
+                StringAssert.StartsWith("There are conflicting switches!", parseResult.Messages[0].Text);
+            }
+
+            [Test]
+            public void EmptyArgumentKeepsItsPosition()
+            {
+                var desc = new ClapDescriptor();
+                var firstArg = new ArgumentInfo("First");
+                var secondArg = new ArgumentInfo("Second", true);
+                desc.Arguments.Add(firstArg);
+                desc.Arguments.Add(secondArg);
+
+                var parseResult = desc.Parse(new[] { string.Empty, "value" });
+
+                Assert.IsFalse(parseResult.HasErrors);
+                Assert.AreEqual("value", parseResult.Result.Arguments.GetSuppliedArguments(secondArg)[0].Value);
             }
         }
 

@@ -109,6 +109,12 @@ namespace EnvRide.Tests
             StringAssert.Contains(@"<add key=""Owner"" />", prod);
             StringAssert.DoesNotContain("Debug", prod);
             StringAssert.DoesNotContain("trace", prod);
+
+            // A comma in the project file name is part of the name.
+            File.Move("Project.xml", "Project,1.xml");
+            File.Delete("Dev.config");
+            Run("Project,1.xml");
+            Assert.IsTrue(File.Exists("Dev.config"));
         }
 
         [Test]
@@ -119,6 +125,10 @@ namespace EnvRide.Tests
             StringAssert.Contains(@"<add key=""Env"" value=""Prod"" />", File.ReadAllText("Other.config"));
             Assert.IsFalse(File.Exists("Dev.config"));
             Assert.IsFalse(File.Exists("Prod.config"));
+
+            // The same switch may be given twice.
+            Run("Project.xml", "/env=Dev", "/env=Dev");
+            Assert.IsTrue(File.Exists("Dev.config"));
         }
 
         [Test]
@@ -166,6 +176,9 @@ namespace EnvRide.Tests
             Run("Project.xml", "/p:Owner=Ops", "/env=Dev");
 
             StringAssert.Contains(@"<add key=""Owner"" value=""Ops"" />", File.ReadAllText("Dev.config"));
+
+            var ex = Assert.Throws<ArgumentException>(() => Program.DoMain(new[] { "Project.xml", "/p:Owner}=Ops", "/env=Dev" }));
+            StringAssert.StartsWith("PlaceHolder \"Owner}\" does not match regex", ex.Message);
         }
 
         [Test]

@@ -36,12 +36,13 @@ namespace LanlaTec.Xml.Tests
     [Test]
     public void GetFullPath()
     {
-      var doc=Load(@"<root><a /><b x=""1"" /></root>");
-      var b=(XmlElement)doc.DocumentElement.ChildNodes[1];
+      var doc=Load(@"<root><a /><b /> text <b x=""1"" /></root>");
+      var b=(XmlElement)doc.DocumentElement.ChildNodes[3];
 
       Assert.AreEqual("/", XmlUtils.GetFullPath(doc));
-      Assert.AreEqual("/root/b[1]", XmlUtils.GetFullPath(b));
-      Assert.AreEqual("/root/b[1]/@x", XmlUtils.GetFullPath(b.GetAttributeNode("x")));
+      Assert.AreEqual("/root/b[2]", XmlUtils.GetFullPath(b));
+      Assert.AreSame(b, doc.SelectSingleNode(XmlUtils.GetFullPath(b)));
+      Assert.AreEqual("/root/b[2]/@x", XmlUtils.GetFullPath(b.GetAttributeNode("x")));
     }
 
     [Test]

@@ -123,7 +123,7 @@ namespace EnvRide.Core.ObjectModel
                 
                 foreach (KeyValuePair<string, string> pair in Placeholders)
                 {
-                    if (Regex.IsMatch(pair.Key, PLACE_HOLDER_REGEX))
+                    if (!Regex.IsMatch("${" + pair.Key + "}", PLACE_HOLDER_REGEX))
                         throw new ArgumentException(string.Format("PlaceHolder \"{0}\" does not match regex \"{1}\"!", pair.Key, PLACE_HOLDER_REGEX));
                     
                     string regex = @"\$\{" + pair.Key + @"\}";

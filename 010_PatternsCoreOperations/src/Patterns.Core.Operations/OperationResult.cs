@@ -52,7 +52,7 @@ namespace Patterns.Core.Operations
 			{
 				foreach (IOperationMessage msg in operation.Messages)
 				{
-					var m = (MessageType)msg;
+					var m = msg;
 					if (m.MessageType == msgType)
 					{
 						errors.Add(m);
@@ -98,7 +98,7 @@ namespace Patterns.Core.Operations
 			{
 				bool hasErrors = false;
 
-				hasErrors = Messages == null ? true : (from MessageType msg in Messages
+				hasErrors = Messages != null && (from MessageType msg in Messages
 													   where msg.MessageType == OperationMessageType.Error
 													   select msg).Count() > 0;
 

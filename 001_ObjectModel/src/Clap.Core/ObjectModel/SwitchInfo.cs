@@ -124,7 +124,7 @@ namespace Clap.Core.ObjectModel {
             Switch swt = new Switch();
             // get escaped value
             str = str.Replace("\\" + ArgumentsIdentifier, ARGUMENTS_IDENTIFIER_REPLACE_STRING);
-            if (str.IndexOf(ArgumentsIdentifier.Value) > -1) {
+            if (ArgumentsIdentifier != null && str.IndexOf(ArgumentsIdentifier.Value) > -1) {
                 string[] argsStrParts;
                 str = str.Replace(@"\" + ArgumentsSeparator.ToString(), ARGUMENTS_SEPARATOR_REPLACE_STRING);
                 argsStrParts = str.Split(ArgumentsIdentifier.Value);
@@ -188,7 +188,7 @@ namespace Clap.Core.ObjectModel {
         public Boolean IsPossibleMatch(String str) {
             Boolean isPossibleMatch = true;
             if (!String.IsNullOrEmpty(str)) {
-                isPossibleMatch = Regex.IsMatch(str, GetSwitchRegex(), MatchCaseSensitive.Value ? RegexOptions.None : RegexOptions.IgnoreCase);
+                isPossibleMatch = Regex.IsMatch(str, GetSwitchRegex(), MatchCaseSensitive.GetValueOrDefault() ? RegexOptions.None : RegexOptions.IgnoreCase);
             } else if (IsRequired) {
                 isPossibleMatch = false;
             }
@@ -400,6 +400,14 @@ namespace Clap.Core.ObjectModel {
                 swtInfo.IsRequired = false;
                 Assert.IsTrue(swtInfo.IsPossibleMatch(String.Empty));
                 Assert.IsTrue(swtInfo.IsPossibleMatch(null));
+            }
+            [Test]
+            public void ParseWithoutMatchCaseOrArgumentsIdentifier() {
+                SwitchInfo swtInfo = new SwitchInfo("switch", "s");
+                Assert.IsTrue(swtInfo.IsPossibleMatch(@"/Switch"));
+                SwitchParseOperationResult swtResult = swtInfo.Parse(@"/s");
+                Assert.IsFalse(swtResult.HasErrors);
+                Assert.AreEqual(@"/s", swtResult.Result.SwitchString);
             }
         }
         #endregion

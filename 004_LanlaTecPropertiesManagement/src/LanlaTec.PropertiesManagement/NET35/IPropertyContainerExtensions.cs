@@ -80,6 +80,10 @@ namespace LanlaTec.PropertiesManagement
 
                         valueOwner.ParsedValue = container.ParseValue(valueOwner.Value, actionIfPropertyNotFound);
                         valueOwner.WasAlreadyParsed = true;
+
+                        //...and once parsed it is no longer being parsed.
+                        IPropertyContainerExtensions._propertiesBeingParsedHash.Remove(propFullName);
+                        IPropertyContainerExtensions._propertiesBeingParsedSequence.Remove(propFullName);
                     }
 
                     else

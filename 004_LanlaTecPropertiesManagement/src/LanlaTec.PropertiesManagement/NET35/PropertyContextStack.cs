@@ -128,7 +128,7 @@ namespace LanlaTec.PropertiesManagement
 
             //Check if its a property with an explicit form...
             var pipeIdx = locator.IndexOf('|');
-            while (pipeIdx > -1)
+            while (pipeIdx > -1 && ownerStack != null)
             {
 
                 var relName = locator.Substring(0, pipeIdx);

@@ -662,15 +662,19 @@ namespace LanlaTec.PropertiesManagement
                     if (PropertyContextManager.Logger.IsDebugEnabled) PropertyContextManager.Logger.Debug("Maintaining current context.");
                     ctxFound = true;
                 }
-                else if (HasIncludedContext(ctxSegmentSwitchValue))
+                else if (ctx.HasIncludedContext(ctxSegmentSwitchValue))
                 {
-                    ctx = GetIncludedContext(ctxSegmentSwitchValue);
+                    ctx = ctx.GetIncludedContext(ctxSegmentSwitchValue);
 
                     if (PropertyContextManager.Logger.IsDebugEnabled)
                         PropertyContextManager.Logger.DebugFormat("Changing to included context \"{0}\".", ctx.GetFullName());
 
                     ctxFound = true;
                 } 
+                else
+                {
+                    ctx = null;
+                }
             }
 
             if (ctxFound)

@@ -1196,6 +1196,12 @@ namespace LanlaTec.PropertiesManagement.Tests
             Assert.AreSame(rootCtx, rootCtx.GetContext(rootCtx.Name, PropertyNotFoundAction.ThrowError));
             Assert.AreSame(child1, rootCtx.GetContext(@"\Child1", PropertyNotFoundAction.ThrowError));
             Assert.AreSame(child1, rootCtx.GetContext(string.Format(@"{0}\Child1", rootCtx.Name), PropertyNotFoundAction.ThrowError));
+            Assert.IsNull(rootCtx.GetContext(@"\Child1^InvalidCtx", PropertyNotFoundAction.Log), errorTestMessage);
+            Assert.IsNull(rootCtx.GetValue(@"InvalidCtx\Child1:Prop1", PropertyNotFoundAction.DoNothing), errorTestMessage);
+
+            PropertyContext includedCtx = new PropertyContext("IncludedCtx");
+            child1.AddContextToIncludedList(includedCtx);
+            Assert.AreSame(includedCtx, rootCtx.GetContext(@"\Child1 IncludedCtx", PropertyNotFoundAction.ThrowError));
             
             string dummyAlias = "!CtxAlias1";
             Assert.Throws<ArgumentException>(delegate { rootCtx.GetContext(dummyAlias, PropertyNotFoundAction.ThrowError); }, GetCouldNotFindContextMsg(dummyAlias));
@@ -1408,6 +1414,15 @@ namespace LanlaTec.PropertiesManagement.Tests
             otherProp.Value = "Value3";
             ctx.ParseValue(nonCachedProp);
             Assert.AreEqual("Value3", nonCachedProp.ParsedValue);
+
+            Property twiceReferenceProp = new Property()
+            {
+                Name = "TwiceReferenceProp",
+                Value = "${" + nonCachedProp.Name + "},${" + nonCachedProp.Name + "}"
+            };
+
+            ctx.AddProperty(twiceReferenceProp);
+            Assert.AreEqual("Value3,Value3", ctx.GetValue(twiceReferenceProp.Name).ParsedValue);
 
             Assert.Throws<ArgumentException>(delegate { ctx.ParseValue(@"${!Alias:OtherProp}"); }, GetCouldNotFindPropertyMsg(@"!Alias:OtherProp"));
             ctx.Alias = "Alias";

@@ -301,6 +301,7 @@ namespace LanlaTec.PropertiesManagement.Tests
 
             Assert.AreEqual(innerPropVal2.Value, stack.GetValue(String.Format("{0}|InnerStack1|InnerStack2|Prop", RELATIONSHIP_1)).Value);
             Assert.AreEqual(innerPropVal2.Value, stack.GetValue(String.Format("{0}|InnerStack1|InnerStack2|Inner:Prop", RELATIONSHIP_1)).Value);
+            Assert.IsNull(stack.GetValue("Missing|InnerStack1|Prop", PropertyNotFoundAction.DoNothing));
         }
 
         [Test]

@@ -82,15 +82,21 @@ namespace LanlaTec.Xml
 						( parent is XmlElement )
 					)
 					{
+						// XPath positions are 1-based and count the elements of the same name only.
+						int position = 1;
 						for ( int ixChild = 0; ixChild < parent.ParentNode.ChildNodes.Count; ixChild++ )
 						{
 							XmlNode child = parent.ParentNode.ChildNodes.Item( ixChild );
 							if ( child == parent )
 							{
 								sb.Append( "[" );
-								sb.Append( ixChild );
+								sb.Append( position );
 								sb.Append( "]" );
 								break;
+							}
+							if ( ( child is XmlElement ) && ( child.Name == parent.Name ) )
+							{
+								position++;
 							}
 						}
 					}
