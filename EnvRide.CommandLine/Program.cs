@@ -59,25 +59,25 @@ namespace EnvRide.CommandLine
             placeholderSwt.Arguments.Add(placeholderValueArg);
             desc.Switches.Add(placeholderSwt);
 
-            var pr = desc.Parse(args);
+            var parseResult = desc.Parse(args);
 
-            if (pr.Result.Switches.WasSwitchSupplied(desc.HelpSwitch))
+            if (parseResult.Result.Switches.WasSwitchSupplied(desc.HelpSwitch))
             {
                 Console.WriteLine(desc.GetHelpText());
                 result = true;
             }
             else
             {
-                if (!pr.HasErrors)
+                if (!parseResult.HasErrors)
                 {
-                    Process(envRideProjArg, envSwt, configFileSwt, outputPathMaskSwt, defaultEnvSwt, placeholderSwt, encSwt, pr);
+                    Process(envRideProjArg, envSwt, configFileSwt, outputPathMaskSwt, defaultEnvSwt, placeholderSwt, encSwt, parseResult);
                     result = true;
                 }
                 else
                 {
                     Console.WriteLine("Errors were found! (Try using the /{0} switch):", desc.HelpSwitch.Name);
 
-                    foreach (var item in pr.Errors)
+                    foreach (var item in parseResult.Errors)
                     {
                         ClapParseMessage msg = (ClapParseMessage)item;
 
@@ -168,9 +168,9 @@ namespace EnvRide.CommandLine
                     // Obtain the suplied command line placeholders and add them to the collection.
                     SwitchCollection swtColl = result.Result.Switches.GetSuppliedSwitches(placeHoldersSwt);
 
-                    foreach (Switch item2 in swtColl)
+                    foreach (Switch placeholder in swtColl)
                     {
-                        proj.Placeholders.Add(item2.Arguments[0].Value, item2.Arguments[1].Value);
+                        proj.Placeholders.Add(placeholder.Arguments[0].Value, placeholder.Arguments[1].Value);
                     }
                 }
 
@@ -178,15 +178,15 @@ namespace EnvRide.CommandLine
                 {
                     SwitchCollection swtColl = result.Result.Switches.GetSuppliedSwitches(envSwt);
 
-                    foreach (Switch item2 in swtColl)
+                    foreach (Switch env in swtColl)
                     {
-                        if (item2.Arguments.Count > 1)
+                        if (env.Arguments.Count > 1)
                         {
-                            proj.Process(item2.Arguments[0].Value, item2.Arguments[1].Value, enableWritingToOutputPath);
+                            proj.Process(env.Arguments[0].Value, env.Arguments[1].Value, enableWritingToOutputPath);
                         }
                         else
                         {
-                            proj.Process(item2.Arguments[0].Value, null, enableWritingToOutputPath);
+                            proj.Process(env.Arguments[0].Value, null, enableWritingToOutputPath);
                         }
                     }
                 }

@@ -159,25 +159,25 @@ namespace LanlaTec.PropertiesManagement
                 // ensure
                 propOver.Validate();
 
-                PropertyOverride propOverIndex = null;
+                PropertyOverride replacedOver = null;
                 string overrideName = propOver.GetKey();
                 if (_overrides == null)
                 {
                     _overrides = new Dictionary<string, PropertyOverride>();
                 }
-                else if (_overrides.TryGetValue(overrideName, out propOverIndex) && !replace)
+                else if (_overrides.TryGetValue(overrideName, out replacedOver) && !replace)
                 {
                     throw new ArgumentException(string.Format("The property override \"{0}\" was already added!", overrideName));
                 }
 
-                if (propOverIndex == null)
+                if (replacedOver == null)
                 {
                     if (PropertyContextManager.Logger.IsDebugEnabled)
                         PropertyContextManager.Logger.DebugFormat("Adding PropertyOverride \"{0}\"", overrideName);
                 }
                 else
                 {
-                    propOverIndex.Context = null;
+                    replacedOver.Context = null;
 
                     if (PropertyContextManager.Logger.IsDebugEnabled)
                         PropertyContextManager.Logger.DebugFormat("Replacing PropertyOverride \"{0}\"", overrideName);
@@ -272,12 +272,12 @@ namespace LanlaTec.PropertiesManagement
         {
             if (string.IsNullOrEmpty(overFullName)) throw ExceptionsHelper.GetStringArgumentException("overFullName", overFullName);
 
-            PropertyOverride overIndex = null;
-            if (_overrides == null || !_overrides.TryGetValue(overFullName, out overIndex))
+            PropertyOverride propOver = null;
+            if (_overrides == null || !_overrides.TryGetValue(overFullName, out propOver))
                 throw new ArgumentException(GetOverrideNotFoundMessage(overFullName));
 
             // unbind
-            overIndex.Context = null;
+            propOver.Context = null;
 
             _overrides.Remove(overFullName);
         }
@@ -366,9 +366,9 @@ namespace LanlaTec.PropertiesManagement
                     // format yyyy:zzzz where "yyyy" is the path of properties it and "xxxx" its the access for 
                     if (propLocator.IndexOf(':') > -1)
                     {
-                        string[] ctxAndPropSwichValues = propLocator.Split(':');
-                        string propNavigationSwitch = ctxAndPropSwichValues[1];
-                        string ctxNavigationSwitch = ctxAndPropSwichValues[0];
+                        string[] ctxAndPropSwitchValues = propLocator.Split(':');
+                        string propNavigationSwitch = ctxAndPropSwitchValues[1];
+                        string ctxNavigationSwitch = ctxAndPropSwitchValues[0];
 
                         PropertyContextNavigationResult ctxNavResult = NavigateToContext(ctxNavigationSwitch);
                         numberOfHops = ctxNavResult.NumberOfHops;
@@ -488,11 +488,11 @@ namespace LanlaTec.PropertiesManagement
 
         public PropertyOverride GetPropertyOverride(string overrideName)
         {
-            PropertyOverride propOverIndex = null;
+            PropertyOverride propOver = null;
             if (_overrides != null)
-                _overrides.TryGetValue(overrideName, out propOverIndex);
+                _overrides.TryGetValue(overrideName, out propOver);
 
-            return propOverIndex;
+            return propOver;
         }
 
         public int GetPropertiesOverridesCount()
@@ -567,9 +567,9 @@ namespace LanlaTec.PropertiesManagement
 
             int countMatches = ctxSegmentsMatches.Count;
 
-            for (int preDec = 0; preDec < countMatches && ctx != null; preDec++)
+            for (int segmentIdx = 0; segmentIdx < countMatches && ctx != null; segmentIdx++)
             {
-                string ctxSegmentSwitchValue = ctxSegmentsMatches[preDec].Value;
+                string ctxSegmentSwitchValue = ctxSegmentsMatches[segmentIdx].Value;
 
                 if (PropertyContextManager.Logger.IsDebugEnabled)
                     PropertyContextManager.Logger.DebugFormat("Parsing context locator segment \"{0}\".", ctxSegmentSwitchValue);
@@ -597,8 +597,8 @@ namespace LanlaTec.PropertiesManagement
                 }
                 else if (ctxSegmentSwitchValue.Equals(NAVIGATE_TO_CHILD_STR))
                 {
-                    ++preDec;
-                    string childCtxSearchName = ctxSegmentsMatches[preDec].Value;
+                    ++segmentIdx;
+                    string childCtxSearchName = ctxSegmentsMatches[segmentIdx].Value;
                     if (ctx.HasChildContext(childCtxSearchName))
                     {
                         if (PropertyContextManager.Logger.IsDebugEnabled)
@@ -622,8 +622,8 @@ namespace LanlaTec.PropertiesManagement
                 }
                 else if (ctxSegmentSwitchValue.Equals(NAVIGATE_TO_RELATED_STR))
                 {
-                    ++preDec;
-                    string relationshipKey = ctxSegmentsMatches[preDec].Value;
+                    ++segmentIdx;
+                    string relationshipKey = ctxSegmentsMatches[segmentIdx].Value;
                     if (ctx.HasRelationship(relationshipKey))
                     {
                         if (PropertyContextManager.Logger.IsDebugEnabled)
@@ -647,8 +647,8 @@ namespace LanlaTec.PropertiesManagement
                 }
                 else if (ctxSegmentSwitchValue.Equals(NAVIGATE_TO_ALIAS_STR))
                 {
-                    ++preDec;
-                    string alias = ctxSegmentsMatches[preDec].Value;
+                    ++segmentIdx;
+                    string alias = ctxSegmentsMatches[segmentIdx].Value;
                     if (Object.Equals(alias, ctx.Alias))
                     {
                         ctxFound = true;
