@@ -318,9 +318,6 @@ namespace Clap.Core.ObjectModel
                     argInfo.Parse(
                         @"1");//This is valid by the regex.
 
-                                    var shouldHaveErrors = 
-                                        argParseResult.HasErrors;
-
                 var errorTypes = new[] 
                                       {
                                           ClapParseErrorType.CustomValidationError

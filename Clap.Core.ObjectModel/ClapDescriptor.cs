@@ -120,9 +120,7 @@ namespace Clap.Core.ObjectModel
             }
 
             sb.Append(
-                string.Format(
-                    "{0}",
-                    argInfo.Name));
+                argInfo.Name);
 
             if (!argInfo.IsRequired)
             {

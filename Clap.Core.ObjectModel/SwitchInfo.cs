@@ -309,7 +309,7 @@ namespace Clap.Core.ObjectModel {
                 if (result.Messages != null) {
                     for (int i = 0; i < result.Messages.Count && !foundMsg; i++) {
                         var msg = result.Messages[i];
-                        if (((IOperationMessage)msg).MessageType == OperationMessageType.Error && !alreadyValidated.Contains(msg)) {
+                        if (msg.MessageType == OperationMessageType.Error && !alreadyValidated.Contains(msg)) {
                             Assert.AreEqual(errorType, ((ClapParseMessage)msg).ErrorType);
                             foundMsg = true;
                             alreadyValidated.Add(msg);

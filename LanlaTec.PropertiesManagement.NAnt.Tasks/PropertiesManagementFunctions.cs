@@ -69,8 +69,7 @@ namespace LanlaTec.PropertiesManagement.NAnt.Tasks {
         #region Existance
         [Function("has-ctx")]
         public bool HasContext(string stackName, string ctxKey) {
-            var result = NAntPropertyContextManager.Instance.GetStack(stackName).HasContext(ctxKey);
-            return result;
+            return NAntPropertyContextManager.Instance.GetStack(stackName).HasContext(ctxKey);
         }
 
         [Function("has-ctx")]
@@ -80,8 +79,7 @@ namespace LanlaTec.PropertiesManagement.NAnt.Tasks {
 
         [Function("has-stack")]
         public bool HasStack(string stackName) {
-            var result = NAntPropertyContextManager.Instance.HasStack(stackName);
-            return result;
+            return NAntPropertyContextManager.Instance.HasStack(stackName);
         }
         #endregion
     }

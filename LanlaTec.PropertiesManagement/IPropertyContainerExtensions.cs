@@ -117,7 +117,7 @@ namespace LanlaTec.PropertiesManagement
 
         public static string ParseValue(this IPropertyContainer container, string value, PropertyNotFoundAction actionIfPropertyNotFound)
         {
-            var hasErrors = false;
+            bool hasErrors;
             return container.ParseValue(value, null, actionIfPropertyNotFound, out hasErrors);
         }
 

@@ -9,7 +9,7 @@ namespace LanlaTec.PropertiesManagement
         {
             ctx.Validate();
 
-            var result = (string)null;
+            string result;
 
             //we only go through the pains of composing the full name via all the parents if we really need to, for performance reasons...
             if (ctx.ParentContext != null)

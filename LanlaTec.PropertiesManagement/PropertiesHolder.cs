@@ -15,7 +15,7 @@ namespace LanlaTec.PropertiesManagement
 		private Dictionary<string, Property> _properties;
 
 		public static readonly string NAME_PROP = "Name";
-		public static readonly string NAME_REGEX = String.Format(@"[a-zA-Z\d_]+", NAME_REGEX);
+		public static readonly string NAME_REGEX = @"[a-zA-Z\d_]+";
 		public static readonly string NAME_GROUPED_REGEX = String.Format(@"({0})", NAME_REGEX);
 		public static readonly string NAME_FULL_REGEX = String.Format(@"^{0}$", NAME_GROUPED_REGEX);
 

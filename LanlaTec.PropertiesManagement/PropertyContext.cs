@@ -16,7 +16,7 @@ namespace LanlaTec.PropertiesManagement
 {
     public class PropertyContext : PropertiesHolder, IPropertyContext
     {
-        public static readonly string NAME_REGEX = string.Format(@"[a-zA-Z\d_\.]+", NAME_REGEX);
+        public static readonly string NAME_REGEX = @"[a-zA-Z\d_\.]+";
 
         public static readonly string NAME_GROUPED_REGEX = string.Format(@"({0})", NAME_REGEX);
 

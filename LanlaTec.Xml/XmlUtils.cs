@@ -120,7 +120,7 @@ namespace LanlaTec.Xml
 			if ( String.IsNullOrEmpty( defaultNamespacePrefix ) )
 				throw ExceptionsHelper.GetStringArgumentException( "defaultNamespacePrefix", defaultNamespacePrefix );
 			//See if we need to namespace-prefix the node paths...
-			XmlNodeList names = null;
+			XmlNodeList nodes = null;
 			XmlDocument owner = ( node.NodeType == XmlNodeType.Document ) ? ( XmlDocument )node : node.OwnerDocument;
 			if ( ( owner != null ) && ( owner.DocumentElement != null ) )
 			{
@@ -143,10 +143,10 @@ namespace LanlaTec.Xml
 						xpath,
 						GetFullPath( node )
 					);
-				names = node.SelectNodes( xpath, nsmgr );
+				nodes = node.SelectNodes( xpath, nsmgr );
 			}
 			//If we come up with no results, return null to signify that
-			if ( ( names == null ) || ( names.Count == 0 ) )
+			if ( ( nodes == null ) || ( nodes.Count == 0 ) )
 			{
 				if ( throwError )
 				{
@@ -155,14 +155,14 @@ namespace LanlaTec.Xml
 				}
 				if ( Logger.IsErrorEnabled )
 					Logger.Error( GetXPathDidNotFindNodesExMessage( xpath ) );
-				names = null;
+				nodes = null;
 			}
 			else
 			{
 				if ( Logger.IsDebugEnabled )
-					Logger.DebugFormat( "XPath \"{0}\" returned {1} node(s)", xpath, names.Count );
+					Logger.DebugFormat( "XPath \"{0}\" returned {1} node(s)", xpath, nodes.Count );
 			}
-			return names;
+			return nodes;
 		}
 		public static String GetXPathDidNotFindNodesExMessage( string xpath )
 		{
@@ -227,8 +227,7 @@ namespace LanlaTec.Xml
 					{
 						foreach ( XmlNode child in node.ChildNodes )
 						{
-							XmlNode cCl = Clone( newOwner, child, deep );
-							clone.AppendChild( cCl );
+							clone.AppendChild( Clone( newOwner, child, deep ) );
 						}
 					}
 					break;

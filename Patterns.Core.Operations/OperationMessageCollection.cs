@@ -24,7 +24,7 @@ namespace Patterns.Core.Operations
         {
             get
             {
-                return (IOperationMessage)base[index];
+                return base[index];
             }
             set
             {
@@ -64,7 +64,7 @@ namespace Patterns.Core.Operations
 
         System.Collections.Generic.IEnumerator<IOperationMessage> System.Collections.Generic.IEnumerable<IOperationMessage>.GetEnumerator()
         {
-            return new EnumeratorInterfaceImplementation((System.Collections.Generic.IEnumerator<T>)GetEnumerator());
+            return new EnumeratorInterfaceImplementation(GetEnumerator());
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Patterns.Core.Operations
             /// </summary>
             public IOperationMessage Current
             {
-                get { return (IOperationMessage)_realEnumerator.Current; }
+                get { return _realEnumerator.Current; }
             }
 
             /// <summary>

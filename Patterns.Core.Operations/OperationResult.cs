@@ -52,10 +52,9 @@ namespace Patterns.Core.Operations
 			{
 				foreach (IOperationMessage msg in operation.Messages)
 				{
-					var m = msg;
-					if (m.MessageType == msgType)
+					if (msg.MessageType == msgType)
 					{
-						errors.Add(m);
+						errors.Add(msg);
 					}
 				}
 			}
@@ -96,9 +95,7 @@ namespace Patterns.Core.Operations
 		{
 			get
 			{
-				bool hasErrors = false;
-
-				hasErrors = Messages != null && (from MessageType msg in Messages
+				bool hasErrors = Messages != null && (from MessageType msg in Messages
 													   where msg.MessageType == OperationMessageType.Error
 													   select msg).Count() > 0;
 
