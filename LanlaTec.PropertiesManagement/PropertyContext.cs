@@ -766,8 +766,8 @@ namespace LanlaTec.PropertiesManagement
                 prop = GetProperty(propName);
             }
 
-            IProperty prop2 = prop as IProperty;
-            if (prop != null && prop2 == null)
+            IProperty valueOwner = prop as IProperty;
+            if (prop != null && valueOwner == null)
             {
                 throw new ArgumentException(@"The property ""{0}"" does not implement IValueOwner! Maybe its a PropertyGroup...");
             }
