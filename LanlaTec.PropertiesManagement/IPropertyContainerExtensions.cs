@@ -18,7 +18,7 @@ namespace LanlaTec.PropertiesManagement
                           PropertiesHolder.NAME_REGEX);
 
         public static readonly string INNER_PROPERTY_LOCATOR_REGEX =
-            String.Format(@"\[(" + IPropertyContainerExtensions.PROPERTY_LOCATOR_REGEX + @")\]");
+            @"\[(" + IPropertyContainerExtensions.PROPERTY_LOCATOR_REGEX + @")\]";
 
         public static readonly string PROPERTY_LOCATOR_FULL_REGEX =
             String.Format(@"^{0}$", IPropertyContainerExtensions.PROPERTY_LOCATOR_REGEX);

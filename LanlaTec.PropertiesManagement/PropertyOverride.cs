@@ -12,7 +12,7 @@ namespace LanlaTec.PropertiesManagement
 		private bool _cacheParsedValue = true;
 		private string _value;
 
-		public static readonly string CONTEXT_NAME_REGEX = String.Format(@"^(\!?[a-zA-Z\d_\.]+)$");
+		public static readonly string CONTEXT_NAME_REGEX = @"^(\!?[a-zA-Z\d_\.]+)$";
 
 		public static readonly string PROPERTY_NAME_REGEX = @"[a-zA-Z\d_\.]+";
 		public static readonly string PROPERTY_NAME_FULL_REGEX = String.Format(@"^({0})$", PROPERTY_NAME_REGEX);
