@@ -14,32 +14,32 @@ namespace LanlaTec.Common.Tests.Collections
     {
       int one=1;
       int two=2;
-      List<string> str=null;
+      List<string> list=null;
 
       // Null Cases
-      ExceptionAssert.AssertNullArgumentException("list", () => str.IndexOf(item => Convert.ToInt32(item) == one));
+      ExceptionAssert.AssertNullArgumentException("list", () => list.IndexOf(item => Convert.ToInt32(item) == one));
 
       // Empty List
-      str=new List<string>();
-      Assert.AreEqual(-1, str.IndexOf(item => Convert.ToInt32(item) == one));
+      list=new List<string>();
+      Assert.AreEqual(-1, list.IndexOf(item => Convert.ToInt32(item) == one));
 
       // One Item
-      str.Add("1");
-      Assert.AreEqual(0, str.IndexOf(item => Convert.ToInt32(item) == one));
-      Assert.AreEqual(-1, str.IndexOf(item => Convert.ToInt32(item) == two));
+      list.Add("1");
+      Assert.AreEqual(0, list.IndexOf(item => Convert.ToInt32(item) == one));
+      Assert.AreEqual(-1, list.IndexOf(item => Convert.ToInt32(item) == two));
 
       // Two Items
-      str.Add("2");
-      Assert.AreEqual(1, str.IndexOf(item => Convert.ToInt32(item) == two));
+      list.Add("2");
+      Assert.AreEqual(1, list.IndexOf(item => Convert.ToInt32(item) == two));
 
       // One Item - Missing First One
-      str.RemoveAt(0);
-      Assert.AreEqual(-1, str.IndexOf(item => Convert.ToInt32(item) == one));
-      Assert.AreEqual(0, str.IndexOf(item => Convert.ToInt32(item) == two));
+      list.RemoveAt(0);
+      Assert.AreEqual(-1, list.IndexOf(item => Convert.ToInt32(item) == one));
+      Assert.AreEqual(0, list.IndexOf(item => Convert.ToInt32(item) == two));
 
       // Empty List - No Items
-      str.RemoveAt(0);
-      Assert.AreEqual(-1, str.IndexOf(item => Convert.ToInt32(item) == two));
+      list.RemoveAt(0);
+      Assert.AreEqual(-1, list.IndexOf(item => Convert.ToInt32(item) == two));
     }
 
     [Test]
