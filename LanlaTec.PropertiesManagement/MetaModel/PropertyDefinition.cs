@@ -16,11 +16,11 @@ namespace LanlaTec.PropertiesManagement.MetaModel
 		{
 			if (logger.IsDebugEnabled) logger.DebugFormat("Converting \"{0}:{1}\" instance...", GetType().Name, Name);
 
-			IDisposable sw = null;
+			IDisposable logStackEntry = null;
 			try
 			{
 				if (!string.IsNullOrEmpty(Name))
-					sw = ThreadContext.Stacks[PropertyContextManager.LOG_STACK_NAME].Push(Name);
+					logStackEntry = ThreadContext.Stacks[PropertyContextManager.LOG_STACK_NAME].Push(Name);
 
 				if (logger.IsDebugEnabled)
 				{
@@ -41,8 +41,8 @@ namespace LanlaTec.PropertiesManagement.MetaModel
 			}
 			finally
 			{
-				if (sw != null)
-					sw.Dispose();
+				if (logStackEntry != null)
+					logStackEntry.Dispose();
 			}
 		}
 
