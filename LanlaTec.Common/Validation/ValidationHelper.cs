@@ -17,17 +17,17 @@ namespace LanlaTec.Common.Validation
         /// </summary>
         public static void ValidateStringProperty(ValidationResult result, string propertyName, string value, string regex)
         {
-            string text = null;
+            string errorMessage = null;
 
             if (value == null)
-                text = ExceptionsHelper.GetNullStringMessage(propertyName);
+                errorMessage = ExceptionsHelper.GetNullStringMessage(propertyName);
             else if (value.Length == 0)
-                text = ExceptionsHelper.GetEmptyStringMessage(propertyName);
+                errorMessage = ExceptionsHelper.GetEmptyStringMessage(propertyName);
             else if (!string.IsNullOrEmpty(regex) && !Regex.IsMatch(value, regex))
-                text = InvalidStringException.GetMessage(propertyName, value, regex);
+                errorMessage = InvalidStringException.GetMessage(propertyName, value, regex);
 
-            if (text != null)
-                result.AddMessage(new ValidationMessage(text, ValidationMessageType.Error));
+            if (errorMessage != null)
+                result.AddMessage(new ValidationMessage(errorMessage, ValidationMessageType.Error));
         }
 
         /// <summary>
