@@ -12,12 +12,12 @@ namespace Patterns.Core.Operations
     {
         int System.Collections.Generic.IList<IOperationMessage>.IndexOf(IOperationMessage item)
         {
-            return base.IndexOf((T)(object)item);
+            return base.IndexOf((T)item);
         }
 
         void System.Collections.Generic.IList<IOperationMessage>.Insert(int index, IOperationMessage item)
         {
-            base.Insert(index, (T)(object)item);
+            base.Insert(index, (T)item);
         }
 
         IOperationMessage System.Collections.Generic.IList<IOperationMessage>.this[int index]
@@ -28,18 +28,18 @@ namespace Patterns.Core.Operations
             }
             set
             {
-                base[index] = (T)(object)value;
+                base[index] = (T)value;
             }
         }
 
         void System.Collections.Generic.ICollection<IOperationMessage>.Add(IOperationMessage item)
         {
-            base.Add((T)(object)item);
+            base.Add((T)item);
         }
 
         bool System.Collections.Generic.ICollection<IOperationMessage>.Contains(IOperationMessage item)
         {
-            return base.Contains((T)(object)item);
+            return base.Contains((T)item);
         }
 
         void System.Collections.Generic.ICollection<IOperationMessage>.CopyTo(IOperationMessage[] array, int arrayIndex)
@@ -59,7 +59,7 @@ namespace Patterns.Core.Operations
 
         bool System.Collections.Generic.ICollection<IOperationMessage>.Remove(IOperationMessage item)
         {
-            return base.Remove((T)(object)item);
+            return base.Remove((T)item);
         }
 
         System.Collections.Generic.IEnumerator<IOperationMessage> System.Collections.Generic.IEnumerable<IOperationMessage>.GetEnumerator()
