@@ -112,15 +112,15 @@ namespace LanlaTec.Common.Collections
         }
 
 
-        private static string GetItemString<T>(Func<T, string> toString, T next)
+        private static string GetItemString<T>(Func<T, string> toString, T item)
         {
             if (toString != null)
-                return toString(next);
+                return toString(item);
 
-            if (next == null)
+            if (item == null)
                 return string.Empty;
 
-            return next.ToString();
+            return item.ToString();
         }
 
         #endregion
