@@ -37,9 +37,9 @@ namespace LanlaTec.PropertiesManagement.MetaModel
 			return ToString();
 		}
 
-		public Common.Validation.ValidationResult Validate()
+		public ValidationResult Validate()
 		{
-			var result = new Common.Validation.ValidationResult(this);
+			var result = new ValidationResult(this);
 
 			ValidationHelper.ValidateStringProperty(result, "ContextName", ContextName, PropertyOverride.CONTEXT_NAME_REGEX);
 			ValidationHelper.ValidateStringProperty(result, "PropertyName", PropertyName, PropertyOverride.PROPERTY_NAME_FULL_REGEX);
